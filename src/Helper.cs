@@ -34,6 +34,7 @@ namespace Telmetra.StarDynasties.Creator
                     image.Width = bitmapImage.DecodePixelWidth = width;
                     bitmapImage.UriSource = new Uri(filename);
                     bitmapImage.EndInit();
+                    BitmapImageLibrary[filename] = bitmapImage;
                 }
                 // Any failure while creating or loading the bitmap is ignored, and the Image keeps
                 // its previous Source.

@@ -130,6 +130,12 @@ namespace Telmetra.StarDynasties.Engine.Data
     /// </summary>
     public class Pack : ICreatorPack
     {
+        /// <summary>
+        /// Line breaks are written as entities and whitespace is kept on load, so texts read back
+        /// as they were.
+        /// </summary>
+        static readonly XmlWriterSettings WriterSettings = new XmlWriterSettings { Indent = true, NewLineHandling = NewLineHandling.Entitize };
+
         readonly List<StoryEvent> ItemList = new List<StoryEvent>();
 
         internal Pack(string name)
@@ -184,7 +190,7 @@ namespace Telmetra.StarDynasties.Engine.Data
         /// </summary>
         internal void AddItemsFrom(string filename)
         {
-            var document = new XmlDocument();
+            var document = new XmlDocument { PreserveWhitespace = true };
             document.Load(filename);
             foreach (XmlElement element in document.DocumentElement.ChildNodes.OfType<XmlElement>())
             {
@@ -200,7 +206,8 @@ namespace Telmetra.StarDynasties.Engine.Data
             document.AppendChild(root);
             foreach (StoryEvent item in ItemList)
                 root.AppendChild(item.SaveElement(document));
-            document.Save(filename);
+            using (XmlWriter writer = XmlWriter.Create(filename, WriterSettings))
+                document.Save(writer);
         }
 
         StoryEvent Add(StoryEvent item, string name)

@@ -51,27 +51,29 @@ namespace Telmetra.StarDynasties.Engine.Data
     }
 
     /// <summary>
-    /// A node whose value is one text. Null is saved as an empty element, and the empty text as an
-    /// element with no text, so each reads back as it was.
+    /// A node whose value is one text. The empty text is saved as an empty element, which loads as
+    /// null in a node that starts as null.
     /// </summary>
     public abstract class TextValueNode : EditorNode
     {
+        readonly bool IsNullable;
         internal string Value;
 
         protected TextValueNode(string name, string value) : base(name)
         {
             Value = value;
+            IsNullable = value == null;
         }
 
         internal override void Save(XmlElement element)
         {
-            if (Value != null)
+            if (!string.IsNullOrEmpty(Value))
                 element.InnerText = Value;
         }
 
         internal override void Load(XmlElement element)
         {
-            Value = element.IsEmpty ? null : element.InnerText;
+            Value = IsNullable && element.InnerText == "" ? null : element.InnerText;
         }
     }
 
