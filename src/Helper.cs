@@ -24,14 +24,15 @@ namespace Telmetra.StarDynasties.Creator
         {
             try
             {
+                image.Width = width;
                 BitmapImage bitmapImage;
                 if (!BitmapImageLibrary.TryGetValue(filename, out bitmapImage))
                 {
                     bitmapImage = new BitmapImage();
                     bitmapImage.BeginInit();
-                    // Decoding at the display width saves memory for large files. The Image is
-                    // then given that same width, so it is shown at the size it was decoded to.
-                    image.Width = bitmapImage.DecodePixelWidth = width;
+                    // Decoding at the display width saves memory for large files. The Image has
+                    // that same width, so it is shown at the size it was decoded to.
+                    bitmapImage.DecodePixelWidth = width;
                     bitmapImage.UriSource = new Uri(filename);
                     bitmapImage.EndInit();
                     BitmapImageLibrary[filename] = bitmapImage;
