@@ -122,7 +122,7 @@ namespace Telmetra.StarDynasties.Creator
 					else if (paramList[i].Contains("Ruler") || paramList[i].Contains("Leader") || paramList[i].Contains("Baron") || paramList[i].Contains("Duke") || paramList[i].Contains("Archon"))
 						testDataKey = RandomElement(TestDataList.Select(t => t.Key).Where(t => t.Contains("Ruler") && !t.Contains("List")));
 					else
-						testDataKey = RandomElement(TestDataList.Select(t => t.Key).Where(t => !t.Contains("PlayerCharacter") && !t.Contains("List") && !t.Contains("House") && !t.Contains("System") && !t.Contains("Faction") && !t.Contains("Number")));
+						testDataKey = RandomElement(TestDataList.Select(t => t.Key).Where(t => !t.Contains("PlayerCharacter") && !t.Contains("List") && !t.Contains("House") && !t.Contains("System") && !t.Contains("Faction") && !t.Contains("Number") && !t.Contains("Role")));
 
 					// RandomElement can return null when nothing matches; the null key is stored,
 					// so the value is null and FindIndex gives -1, leaving the combo box empty.

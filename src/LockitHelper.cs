@@ -342,7 +342,7 @@ namespace Telmetra.StarDynasties.Creator
                         if (String.IsNullOrEmpty(key))
                             break;
             
-                        string text = (sheet.Cells[row, 2].Value == null) ? null : sheet.Cells[row, 2].Value.ToString();
+                        string text = (sheet.Cells[row, 2].Value == null) ? "" : sheet.Cells[row, 2].Value.ToString();
                         var translationObj = sheet.Cells[row, 3].Value;
                         string translation = (translationObj == null) ? null : translationObj.ToString();
 

@@ -216,9 +216,8 @@ namespace Telmetra.StarDynasties.Creator
 
         private void DecreaseFontSize_Click(object sender, RoutedEventArgs e)
         {
-            // There is no lower bound here; reaching zero or less is stored, and at start a stored
-            // value at or below zero is replaced by the window's default.
-            Application.Current.MainWindow.FontSize -= 1.0;
+            // The size stops at one, since WPF refuses a font size of zero or less.
+            Application.Current.MainWindow.FontSize = Math.Max(1.0, Application.Current.MainWindow.FontSize - 1.0);
             Config.SetValue("FontSize", (int)Application.Current.MainWindow.FontSize);
         }
 

@@ -94,6 +94,8 @@ namespace Telmetra.StarDynasties.Creator
         {
             ParentPath = parentPath;
             ParentFolderLabel.Content = ParentPath;
+            // Rebuilds the mod path from the typed name under the new parent.
+            ModNameTextbox_TextChanged(null, null);
         }
     }
 }

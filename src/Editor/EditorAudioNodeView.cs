@@ -90,9 +90,9 @@ namespace Telmetra.StarDynasties.Creator.Editor
             base.Update();
 
             // The handler is detached while syncing so a programmatic selection is not written
-            // back to the node. An unknown value gives index -1, which leaves the box empty.
+            // back to the node. A null or unknown value falls back to "None", as in the constructor.
             ComboBox.SelectionChanged -= ComboBox_SelectionChanged;
-            ComboBox.SelectedIndex = AudioList.IndexOf(AudioNode.GetValue());
+            ComboBox.SelectedIndex = Math.Max(0, AudioList.IndexOf(AudioNode.GetValue()));
             ComboBox.SelectionChanged += ComboBox_SelectionChanged;
         }
 

@@ -90,11 +90,13 @@ namespace Telmetra.StarDynasties.Creator.Editor
                 ChildrenPanel.Children.RemoveRange(ParentNode.NumChildren, numRemove);
             }
             // The root and nodes with under two children cannot collapse; they are forced open so
-            // a lone child cannot stay hidden.
+            // a lone child cannot stay hidden, with the button and label shown as expanded.
             if (ParentNode.NumChildren < 2 || PanelManager.RootNode == ParentNode)
             {
                 ExpandButton.Visibility = Visibility.Collapsed;
                 ChildrenPanel.Visibility = Visibility.Visible;
+                ExpandButton.Content = MinusIcon;
+                Label.Content = Node.Name;
             }
             else
             {
