@@ -96,12 +96,12 @@ namespace Telmetra.StarDynasties.Creator
             // this menu as built.
             TranslationMenu.Visibility = System.Windows.Visibility.Collapsed;
 
-            int _fontsize = Config.GetValue("FontSize");
+            int fontSize = Config.GetValue("FontSize");
             // A stored size of zero or less means none was saved; the window's current size is
             // kept.
-            if (_fontsize <= 0)
+            if (fontSize <= 0)
             {
-                _fontsize = (int)Application.Current.MainWindow.FontSize;
+                fontSize = (int)Application.Current.MainWindow.FontSize;
             }
 
             if (EngineToggles.UseSteam == false)
@@ -109,7 +109,7 @@ namespace Telmetra.StarDynasties.Creator
                 SteamWarning.Visibility = System.Windows.Visibility.Visible;
             }
 
-            Application.Current.MainWindow.FontSize = _fontsize;
+            Application.Current.MainWindow.FontSize = fontSize;
         }
 
         #region GUI Events
@@ -412,8 +412,8 @@ namespace Telmetra.StarDynasties.Creator
         #region Language & Dynamic Text
         private void DynamicTextTester_Clicked(object sender, RoutedEventArgs e)
         {
-            var Window = new DynamicTextTesterWindow();
-            Window.Show();
+            var window = new DynamicTextTesterWindow();
+            window.Show();
         }
 
         private void SwitchToEngHeader_Click(object sender, RoutedEventArgs e)

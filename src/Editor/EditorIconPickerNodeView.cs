@@ -127,8 +127,8 @@ namespace Telmetra.StarDynasties.Creator.Editor
             else
             {
                 string searchName = IconPickerNode.GetIconName();
-                string modPath;
-                if (!ModFileNameToPath.TryGetValue(searchName, out modPath))
+                string filePath;
+                if (!ModFileNameToPath.TryGetValue(searchName, out filePath))
                 {
                     List<FileInfo> modFiles = new List<FileInfo>();
                     DirectoryInfo modPicturesDir = new DirectoryInfo(ModPath);
@@ -142,18 +142,18 @@ namespace Telmetra.StarDynasties.Creator.Editor
                     }
                     if (modFiles.Count > 0)
                     {
-                        modPath = modFiles[0].FullName;   
-                        ModFileNameToPath[searchName] = modPath;
+                        filePath = modFiles[0].FullName;   
+                        ModFileNameToPath[searchName] = filePath;
                     }
                 }
                 // If no mod file is found, the node's default icon is shown.
-                if (String.IsNullOrEmpty(modPath))
+                if (String.IsNullOrEmpty(filePath))
                 {
                     Helper.ReloadImage(Image, Directory.GetCurrentDirectory() + "\\" + IconFolder + IconPickerNode.DefaultIconName + ".png", 32);
                 }
                 else
                 {
-                    Helper.ReloadImage(Image, modPath, 32);
+                    Helper.ReloadImage(Image, filePath, 32);
                 }
             }
             if (IconPickerNode.CanPickColor)
