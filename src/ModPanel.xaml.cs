@@ -74,7 +74,7 @@ namespace Telmetra.StarDynasties.Creator
         {
             var newPack = Collection.CreateNewPack();
             Refresh();
-            // This assumes CreatePack appends, so the new pack is the last entry. Refresh clears
+            // This assumes CreateNewPack appends, so the new pack is the last entry. Refresh clears
             // the list first, so the selection must be set after it.
             CollectionContentsListBox.SelectedIndex = Collection.PackList.Count - 1;
             if (ShowMessageRequested != null)
