@@ -114,7 +114,7 @@ namespace Telmetra.StarDynasties.Creator
             // needs it afterwards.
             string name = (string)PackContentsListBox.SelectedItem;
             // Lookup is by name, so with duplicate names only the first match is removed.
-            var creatable = Pack.GetCreatables().FirstOrDefault(c => c.CreateableName == (string)PackContentsListBox.SelectedItem);
+            var creatable = Pack.GetCreatables().FirstOrDefault(c => c.CreateableName == name);
             Pack.Remove(creatable);
             Refresh();
             if (ShowMessageRequested != null)

@@ -199,9 +199,7 @@ namespace Telmetra.StarDynasties.Creator
 
 					if (!TestDataList.Any(t => t.Key == key))
 					{
-						// The same verbaliser call as the key above, so the stored key equals the
-						// one that was checked.
-						TestDataList.Add(new KeyValuePair<string, object>(kinshipDom.Verbalizer.VerbaliseRelationship(Game.PlayerCharacter, close).UpperFirst(), close));
+						TestDataList.Add(new KeyValuePair<string, object>(key, close));
 
 						// CharList holds at most the first 4 distinct kin, and the loop stops
 						// after 8 distinct relationship keys.

@@ -167,7 +167,7 @@ namespace Telmetra.StarDynasties.Creator
             Application excel = OpenExcel();
             List<TextRow> rows = new List<TextRow>();
             Dictionary<string, TextRow> keySet = new Dictionary<string, TextRow>();
-            Dictionary<string, TextRow> textSet = new Dictionary<string, TextRow>(); ;
+            Dictionary<string, TextRow> textSet = new Dictionary<string, TextRow>();
             GetOldText(excel, lockitFilename, rows, keySet, textSet);
             
             StringBuilder sb = new StringBuilder();

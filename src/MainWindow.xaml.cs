@@ -352,8 +352,7 @@ namespace Telmetra.StarDynasties.Creator
             {
                 var openFileDialog = new OpenFileDialog();
                 openFileDialog.Filter = "Excel Files (*.xlsx)|*.xlsx";
-                var dialogResult = openFileDialog.ShowDialog();
-                if (dialogResult == true)
+                if (openFileDialog.ShowDialog() == true)
                     LockitHelper.GenerateDelta(openFileDialog.FileName, corePath, configPath);
             }
         }

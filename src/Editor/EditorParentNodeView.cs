@@ -34,7 +34,6 @@ namespace Telmetra.StarDynasties.Creator.Editor
             ExpandButton.Width = 12;
             ExpandButton.Height = 12;
             ExpandButton.Content = MinusIcon;
-            ExpandButton.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             ExpandButton.Click += new RoutedEventHandler(ExpandButton_Click);
             LabelStackPanel.Children.Insert(0, ExpandButton);
             ChildrenPanel = new StackPanel();
